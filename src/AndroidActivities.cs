@@ -87,7 +87,6 @@ public class AndroidActivities : MonoBehaviour {
 		// The gallery only opens from PermissionToOpenGallery, which fires through the permission
 		// callback subscribed in OnEnable.
 		NoodlePermissionGranter.GrantPermission (NoodlePermissionGranter.NoodleAndroidPermission.GalleryOpening);
-		NoodlePermissionGranter.GrantPermission (NoodlePermissionGranter.NoodleAndroidPermission.GalleryOpening);
 	}
 
 	/// <summary>

@@ -60,7 +60,7 @@ public class GameManager : MonoBehaviour
 		// Start layout
 		SoundManager.Instance.PlayMainMenuTheme();
 		SoundManager.Instance.PlayWaveSound();
-		if(currentPage == MainUIManager.Page.Start)
+		if(currentPage == MainUIManager.Page.MainMenu)
 		{
 			StartBackgroundLevel(2f);
 		}

@@ -59,7 +59,7 @@ public class LevelUIManager : MonoBehaviour
 		if(GameManager.Instance != null)
 		{
 			//We disable the watch solution button if the level created has no solution
-			if(GameManager.Instance.isLevelCreationMode && (GameManager.Instance.currentLevelDescription == null || GameManager.Instance.currentLevelDescription.playerSolution == 0))
+			if(GameManager.Instance.isLevelCreationMode && (GameManager.Instance.currentLevelDescription == null || GameManager.Instance.currentLevelDescription.i == 0))
 			{
 				// Hidden straight away with Play so the button never animates in before
 				// disappearing.
@@ -373,14 +373,14 @@ public class LevelUIManager : MonoBehaviour
 				{
 					Answers.LogCustom("Solution Viewed Without Ad", new System.Collections.Generic.Dictionary<string, object>
 					{
-						{ "Level", GameManager.Instance.currentLevelDescription.title },
+						{ "Level", GameManager.Instance.currentLevelDescription.t },
 					});
 				}
 				else
 				{
 					Answers.LogCustom("Solution Viewed Without Ad", new System.Collections.Generic.Dictionary<string, object>
 					{
-						{ "Level", GameManager.Instance.currentLevelDescription.title + " by " + GameManager.Instance.currentLevelDescription.author },
+						{ "Level", GameManager.Instance.currentLevelDescription.t + " by " + GameManager.Instance.currentLevelDescription.a },
 					});
 				}
 			}
@@ -454,14 +454,14 @@ public class LevelUIManager : MonoBehaviour
 			{
 				Answers.LogCustom("Rewarded Ad Viewed", new System.Collections.Generic.Dictionary<string, object>
 				{
-					{ "Level", GameManager.Instance.currentLevelDescription.title },
+					{ "Level", GameManager.Instance.currentLevelDescription.t },
 				});
 			}
 			else
 			{
 				Answers.LogCustom("Rewarded Ad Viewed", new System.Collections.Generic.Dictionary<string, object>
 				{
-					{ "Level", GameManager.Instance.currentLevelDescription.title + " by " + GameManager.Instance.currentLevelDescription.author },
+					{ "Level", GameManager.Instance.currentLevelDescription.t + " by " + GameManager.Instance.currentLevelDescription.a },
 				});
 			}
 			break;
@@ -477,14 +477,14 @@ public class LevelUIManager : MonoBehaviour
 			{
 				Answers.LogCustom("Rewarded Ad Failed", new System.Collections.Generic.Dictionary<string, object>
 				{
-					{ "Level", GameManager.Instance.currentLevelDescription.title },
+					{ "Level", GameManager.Instance.currentLevelDescription.t },
 				});
 			}
 			else
 			{
 				Answers.LogCustom("Rewarded Ad Failed", new System.Collections.Generic.Dictionary<string, object>
 				{
-					{ "Level", GameManager.Instance.currentLevelDescription.title + " by " + GameManager.Instance.currentLevelDescription.author },
+					{ "Level", GameManager.Instance.currentLevelDescription.t + " by " + GameManager.Instance.currentLevelDescription.a },
 				});
 			}
 

@@ -314,7 +314,7 @@ public class MainUIManager : MonoBehaviour
 		//Analytics
 		Answers.LogCustom("Level Scanned", new System.Collections.Generic.Dictionary<string, object>
 		{
-			{ "Level", levelDescription.title + " by " + levelDescription.author },
+			{ "Level", levelDescription.t + " by " + levelDescription.a },
 		});
 	}
 		

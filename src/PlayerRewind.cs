@@ -49,7 +49,7 @@ public class PlayerRewind : MonoBehaviour
 		Cube destinationCube = LevelManager.Instance.GetCubeAtPosition(path[index - 3]);
 
 		Instruction cubeInstruction = destinationCube.instruction;
-		if(cubeInstruction.instruction != Instruction.InstructionTypes.Jump || cubeInstruction.teleportDestination != null)
+		if(cubeInstruction.instruction != CubeInstruction.Jump || cubeInstruction.teleportDestination != null)
 		{
 			cubeInstruction.ShowInstruction(false);
 		}
@@ -110,7 +110,7 @@ public class PlayerRewind : MonoBehaviour
 			GetComponent<PlayerJump>().Jump(playerSpeed, true);
 
 			yield return new WaitForSeconds(0.5f / playerSpeed);
-			if(cubeInstruction.instruction != Instruction.InstructionTypes.Jump || cubeInstruction.teleportDestination != null)
+			if(cubeInstruction.instruction != CubeInstruction.Jump || cubeInstruction.teleportDestination != null)
 			{
 				cubeInstruction.ShowInstruction(true);
 			}

@@ -25,7 +25,7 @@ public static class PlayerSolutionSaver {
 		int cubesCount = cubes.Length;
 		for (int i = 0; i < cubesCount; ++i) {
 			Instruction instruction = cubes [i].instruction;
-			if (instruction.instruction != CubeInstruction.Nothing) {
+			if (instruction.instruction != CubeInstruction.None) {
 				InstructionLocation instructionLocation = new InstructionLocation ();
 				
 				instructionLocation.x = Mathf.RoundToInt (instruction.transform.position.x);

@@ -1,0 +1,1 @@
+public enum LevelEditorTool { DefaultCube, FallingCube, EndCube, Teleport, Delete }
