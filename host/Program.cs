@@ -172,7 +172,7 @@ public static class Program
 		return forward.z > 0 ? "Up" : "Down";
 	}
 
-	/// <summary>The board: each cube, the frog, and the labels OnGUI drew.</summary>
+	/// <summary>The board: each cube, the frog, the camera and the labels OnGUI drew.</summary>
 	static void Look()
 	{
 		foreach(GameObject go in GameObject.FindGameObjectsWithTag("Cube").OrderBy(g => g.transform.position.z).ThenBy(g => g.transform.position.x))
@@ -189,6 +189,11 @@ public static class Program
 		GameObject frog = GameObject.FindGameObjectWithTag("Player");
 		if(frog != null)
 			Say(string.Format(CultureInfo.InvariantCulture, "frog at {0:0.##},{1:0.##} facing {2}", frog.transform.position.x, frog.transform.position.z, Facing(frog.transform.forward)));
+		if(Camera.main != null)
+		{
+			Vector3 c = Camera.main.transform.position;
+			Say(string.Format(CultureInfo.InvariantCulture, "camera at {0:0.##},{1:0.##},{2:0.##}", c.x, c.y, c.z));
+		}
 		foreach(string label in GUI.labels) Say("label: " + label);
 	}
 }
