@@ -28,7 +28,19 @@ namespace UnityEngine.UI
 	}
 
 	public class Image : Graphic { public Sprite sprite; }
-	public class RawImage : Graphic { public Texture texture; }
+	public class RawImage : Graphic
+	{
+		Texture shown;
+		public Texture texture
+		{
+			get { return shown; }
+			set
+			{
+				shown = value;
+				if(value != null) Engine.Print("image", name + " shows a " + value.width + "x" + value.height + " image");
+			}
+		}
+	}
 	public class RectMask2D : Behaviour { }
 	public class CanvasScaler : Behaviour { }
 
