@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilding;
 
-static class Scenes
+public static class Scenes
 {
 	// Assets shared by both scenes, as Unity shares them: one material for the frog.
 	static readonly Material frogMaterial = new Material("Frog");

@@ -136,7 +136,12 @@ public class LevelsInfoManager : MonoBehaviour
 	public void UpdateShareLevelPanel(int levelHashCode)
 	{
 		shareLevelPanel.UpdateLevelDescription(GameManager.Instance.levelsLoaded[levelHashCode], levelHashCode);
-		shareLevelQRCodeImage.texture = QRCodeUtilities.GenerateQRCode(PlayerDataSaveLoad.Instance.GetCreatedLevelSerialization(levelHashCode), 5);
+		string levelSerialization = PlayerDataSaveLoad.Instance.GetCreatedLevelSerialization(levelHashCode);
+		if(levelSerialization.Length == 0)
+		{
+			levelSerialization = PlayerDataSaveLoad.Instance.GetLevelsScanned().Find(level => level.GetHashCode() == levelHashCode);
+		}
+		shareLevelQRCodeImage.texture = QRCodeUtilities.GenerateQRCode(levelSerialization, 5);
 	}
 
 	public void UpdateScannedLevelPanel(int levelHashCode)

@@ -169,31 +169,16 @@ namespace UnityEngine
 			return true;
 		}
 
-		byte[] Channels(int count)
-		{
-			var data = new byte[pixels.Length * count];
-			for(int i = 0; i < pixels.Length; i++)
-			{
-				data[count * i] = pixels[i].r; data[count * i + 1] = pixels[i].g; data[count * i + 2] = pixels[i].b;
-				if(count == 4) data[count * i + 3] = pixels[i].a;
-			}
-			return data;
-		}
-
 		public byte[] EncodeToJPG(int quality)
 		{
-			using(var stream = new MemoryStream())
+			var rgb = new byte[pixels.Length * 3];
+			for(int i = 0; i < pixels.Length; i++)
 			{
-				new StbImageWriteSharp.ImageWriter().WriteJpg(Channels(3), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlue, stream, quality);
-				return stream.ToArray();
+				rgb[3 * i] = pixels[i].r; rgb[3 * i + 1] = pixels[i].g; rgb[3 * i + 2] = pixels[i].b;
 			}
-		}
-
-		public byte[] EncodeToPNG()
-		{
 			using(var stream = new MemoryStream())
 			{
-				new StbImageWriteSharp.ImageWriter().WritePng(Channels(4), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+				new StbImageWriteSharp.ImageWriter().WriteJpg(rgb, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlue, stream, quality);
 				return stream.ToArray();
 			}
 		}
