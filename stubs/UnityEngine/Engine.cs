@@ -31,11 +31,7 @@ namespace UnityEngine
 		/// <summary>Clears every object and timer, as a new start of the player would.</summary>
 		public static void Reset()
 		{
-			foreach(GameObject g in objects)
-			{
-				g.destroyed = true;
-				foreach(Component c in g.components) c.destroyed = true;
-			}
+			foreach(GameObject root in objects.Where(g => g.transform.parent == null && !g.destroyed).ToArray()) DestroyNow(root);
 			objects.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear();
 			frameCount = 0; pendingScene = -1;
 			Time.time = Time.timeSinceLevelLoad = 0;
