@@ -51,7 +51,17 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Color color = Color.white;
+		Color tint = Color.white;
+		/// <summary>What the player sees of a material: its colour (the frog's).</summary>
+		public Color color
+		{
+			get { return tint; }
+			set
+			{
+				if(tint != value) Engine.Print("colour", name + " " + value);
+				tint = value;
+			}
+		}
 		public Material(string name) { this.name = name; }
 	}
 
