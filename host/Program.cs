@@ -13,11 +13,14 @@ using UnityEngine.UI;
 
 public static class Program
 {
+	static bool quitting;
+
 	public static void Main()
 	{
+		Application.QuitHandler = () => quitting = true;
 		Start();
 		string line;
-		while((line = Console.ReadLine()) != null)
+		while(!quitting && (line = Console.ReadLine()) != null)
 		{
 			if(line.Trim() == "quit") break;
 			Run(line);

@@ -287,7 +287,7 @@ public class InputManager : MonoBehaviour {
         drawRemoveInstruction = false;
         drawPath = false;
 
-        LevelUIManager.Instance.HideWatchAdMessage();
+        if (LevelUIManager.Instance != null) LevelUIManager.Instance.HideWatchAdMessage();  // The main menu has no level UI
     }
 
     /// <summary>

@@ -104,4 +104,31 @@ public class EditorTests
 			"LevelEditorUIManager.ToggleMode", "tap 0 1", "Instruction@0,1.SetRewindInstruction");
 		Assert.Contains("CAN'T REWIND", game.Run("LevelUIManager.LevelMainButtonPressed", "wait 2"));
 	}
+
+	[Fact]
+	public void AFallingCubeSinksOnceUsed()
+	{
+		GameSession game = NewLevel();
+		// A loop that comes back onto the falling cube at 0,1
+		game.Run("LevelEditorUIManager.FallingCubeSelected", "tap 0 1", "LevelEditorUIManager.DefaultCubeSelected", "tap 1 1", "tap 1 2", "tap 0 2",
+			"LevelEditorUIManager.EndCubeSelected", "tap -1 1", "LevelEditorUIManager.ToggleMode",
+			"drag 0 1 1 1", "drag 1 1 1 2", "drag 1 2 0 2", "drag 0 2 0 1");
+		string output = game.Run("LevelUIManager.LevelMainButtonPressed", "wait 4", "look");
+		Assert.Contains("IN THE WATER!", output);
+		Assert.Contains("cube 0,1 falling Right under water", output);
+
+		Assert.Contains("cube 0,1 falling Right\n", game.Run("LevelUIManager.LevelMainButtonPressed", "look") + "\n");
+	}
+
+	[Fact]
+	public void RewindSendsTheFrogThreeStepsBack()
+	{
+		GameSession game = NewLevel();
+		// Start -> 0,1 -> 0,2 (Right) -> 1,2 (Rewind) -> back on the start, facing right -> end 1,0
+		game.Run("LevelEditorUIManager.DefaultCubeSelected", "tap 0 1", "tap 0 2", "tap 1 2", "LevelEditorUIManager.EndCubeSelected", "tap 1 0",
+			"LevelEditorUIManager.ToggleMode", "drag 0 2 1 2", "tap 1 2", "Instruction@1,2.SetRewindInstruction");
+		string output = game.Run("LevelUIManager.LevelMainButtonPressed", "wait 4");
+		Assert.Equal(3, output.Split('\n').Count(l => l == "[sound] rewind"));
+		Assert.Contains("SHARE!", output);
+	}
 }

@@ -128,7 +128,10 @@ public class PlayTests
 		Assert.Contains("WELL DONE!", StartAndWait(game));
 		Assert.Contains("[animator] Rate Panel: Show = true", game.Output);
 
-		Assert.Contains("plays Group Cleared", game.Run("LevelUIManager.GoToNextLevel", "wait 1"));
+		string levelsList = game.Run("LevelUIManager.GoToNextLevel", "wait 1");
+		Assert.Contains("plays Group Cleared", levelsList);
+		Assert.Contains("[image] Group 1 Background shows Group Cleared", levelsList);
+		Assert.Contains("[image] Group 2 Background shows Group Not Started", levelsList);
 		Assert.DoesNotContain("plays Group Cleared", game.Run("MainUIManager.PlayButtonClicked", "LevelsGroupPanelUI#1.SetGroupSelected", "LevelsGroupPanelUI#0.SetGroupSelected"));
 		Assert.True(PlayerDataSaveLoad.Instance.IsGroupCleared(0));
 	}

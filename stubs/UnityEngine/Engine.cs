@@ -268,9 +268,10 @@ namespace UnityEngine
 			}
 		}
 
-		public static Action QuitHandler = () => Environment.Exit(0);
+		/// <summary>Set by the host: ends the player once the current frame is done.</summary>
+		public static Action QuitHandler;
 		public static void OpenURL(string url) { Engine.Print("url", url); }
-		public static void Quit() { Engine.Print("quit", "the game ends"); QuitHandler(); }
+		public static void Quit() { Engine.Print("quit", "the game ends"); PlayerPrefs.Save(); QuitHandler(); }
 	}
 
 	public static class Debug

@@ -27,7 +27,19 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Image : Graphic { public Sprite sprite; }
+	public class Image : Graphic
+	{
+		Sprite shown;
+		public Sprite sprite
+		{
+			get { return shown; }
+			set
+			{
+				if(shown != value && value != null) Engine.Print("image", name + " shows " + value.name);
+				shown = value;
+			}
+		}
+	}
 	public class RawImage : Graphic
 	{
 		Texture shown;
