@@ -119,10 +119,8 @@ namespace UnityEngine
 			Show(parameter + " = " + value.ToString().ToLower());
 			if(BoolChanged != null) BoolChanged(parameter, value);
 		}
-		public bool GetBool(string parameter) { bool v; return bools.TryGetValue(parameter, out v) && v; }
 		public void SetTrigger(string trigger) { triggers.Add(trigger); Show("trigger " + trigger); }
 		public void ResetTrigger(string trigger) { triggers.Remove(trigger); }
-		public bool IsTriggerSet(string trigger) { return triggers.Contains(trigger); }
 		public void Play(string stateName) { state = stateName; Show("plays " + stateName); }
 
 		internal override Component Copy()
