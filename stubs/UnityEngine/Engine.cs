@@ -81,12 +81,12 @@ namespace UnityEngine
 				invokes.Remove(invoke);
 				if(invoke.owner != null) Call(invoke.owner, invoke.method);
 			}
-			foreach(MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) if(Running(b)) Call(b, "Update");
+			CallStarted("Update");
 			foreach(Coroutine c in coroutines.ToList())
 				if(c.owner != null && coroutines.Contains(c) && frameCount >= c.resumeFrame && Time.time >= c.resumeTime - 1e-5f) Step(c);
-			foreach(MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) if(Running(b)) Call(b, "LateUpdate");
+			CallStarted("LateUpdate");
 			GUI.labels.Clear();
-			foreach(MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) if(Running(b)) Call(b, "OnGUI");
+			CallStarted("OnGUI");
 			Input.EndFrame();
 
 			ProcessDestroyQueue();
@@ -101,6 +101,12 @@ namespace UnityEngine
 		static IEnumerable<MonoBehaviour> Behaviours()
 		{
 			return objects.Where(g => !g.destroyed && !g.isAsset && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(Running);
+		}
+		/// <summary>Sends a message to every started script, skipping one that an earlier script
+		/// of the same pass disabled or destroyed.</summary>
+		static void CallStarted(string message)
+		{
+			foreach(MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) if(Running(b)) Call(b, message);
 		}
 		static bool Running(MonoBehaviour b) { return !b.destroyed && b.enabled && b.awakened && b.gameObject.activeInHierarchy; }
 
