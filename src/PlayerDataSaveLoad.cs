@@ -27,6 +27,8 @@ public class PlayerDataSaveLoad
     private string saveDataPath;
     private string levelSerialization;
     private bool saveInProgress;
+    private string pendingSave;
+    private readonly object saveLock = new object();
     private PlayerData playerData;
 
 	private static readonly byte[] SALT = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
@@ -314,18 +316,42 @@ public class PlayerDataSaveLoad
 
     private void SavePlayerData()
 	{
-		if (!saveInProgress)
+		lock (saveLock)
 		{
-			Thread saveThread = new Thread(SavePlayerDataActual);
-			saveThread.Start();
+			// the latest data is written once the save in progress is done
+			pendingSave = StringZipper.ZipString(JsonUtility.ToJson(playerData));
+			if (saveInProgress)
+			{
+				return;
+			}
+			saveInProgress = true;
 		}
+		Thread saveThread = new Thread(WritePendingSaves);
+		saveThread.Start();
     }
+
+	private void WritePendingSaves()
+	{
+		while (true)
+		{
+			string data;
+			lock (saveLock)
+			{
+				data = pendingSave;
+				pendingSave = null;
+				saveInProgress = data != null;
+			}
+			if (data == null)
+			{
+				return;
+			}
+			EncryptStringToFile(data);
+		}
+	}
 
 	private void SavePlayerDataActual()
 	{
-		saveInProgress = true;
 		EncryptStringToFile(StringZipper.ZipString(JsonUtility.ToJson(playerData)));
-		saveInProgress = false;
 	}
 
 	private void LoadPlayerData()

@@ -134,5 +134,9 @@ public class PlayTests
 		Assert.Contains("[image] Group 2 Background shows Group Not Started", levelsList);
 		Assert.DoesNotContain("plays Group Cleared", game.Run("MainUIManager.PlayButtonClicked", "LevelsGroupPanelUI#1.SetGroupSelected", "LevelsGroupPanelUI#0.SetGroupSelected"));
 		Assert.True(PlayerDataSaveLoad.Instance.IsGroupCleared(0));
+
+		// The group cleared was saved after the level's own saves, asked for in the same frame
+		game.WaitForSave();
+		Assert.DoesNotContain("plays Group Cleared", new GameSession(game.DataFolder).Run("MainUIManager.PlayButtonClicked", "wait 1"));
 	}
 }
