@@ -39,8 +39,18 @@ public class Cube : MonoBehaviour
 		falls = !falls;
 	}
 
+	/// <summary>
+	/// A level has one end cube: the one made the end before becomes a plain cube again.
+	/// </summary>
 	public void SetIsEnd(bool isEnd)
 	{
+		if(isEnd && transform.parent != null)
+		{
+			foreach(Cube cube in transform.parent.GetComponentsInChildren<Cube>())
+			{
+				cube.isEnd = false;
+			}
+		}
 		this.isEnd = isEnd;
 	}
 

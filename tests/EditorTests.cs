@@ -131,4 +131,23 @@ public class EditorTests
 		Assert.Equal(3, output.Split('\n').Count(l => l == "[sound] rewind"));
 		Assert.Contains("SHARE!", output);
 	}
+
+	[Fact]
+	public void ANewEndCubeMakesThePreviousOneAPlainCube()
+	{
+		GameSession game = NewLevel();
+		string output = game.Run("LevelEditorUIManager.DefaultCubeSelected", "tap 0 1", "LevelEditorUIManager.EndCubeSelected", "tap 0 2", "tap 1 2", "look");
+		Assert.Contains("cube 0,2 plain", output);
+		Assert.Contains("cube 1,2 end", output);
+
+		// The frog has to go over 0,2 to the end
+		game.Run("LevelEditorUIManager.ToggleMode");
+		Assert.Contains("IN THE WATER!", game.Run("LevelUIManager.LevelMainButtonPressed", "wait 4"));
+		Assert.Contains("SHARE!", game.Run("LevelUIManager.LevelMainButtonPressed", "drag 0 2 1 2", "LevelUIManager.LevelMainButtonPressed", "wait 4"));
+
+		string reopened = game.Run("escape", "wait 1", "LevelPanelUI#6.LoadLevel", "wait 1", "look");
+		Assert.Contains("[text] Cubes Left: 48", reopened);
+		Assert.Contains("cube 0,2 plain Right", reopened);
+		Assert.Contains("cube 1,2 end", reopened);
+	}
 }
