@@ -104,9 +104,11 @@ public static class Program
 		Engine.Frame();
 	}
 
-	/// <summary>Two fingers D pixels further apart (negative: closer) over one frame.</summary>
+	/// <summary>Two fingers D pixels further apart (negative: closer) over one frame, on the board:
+	/// they leave any selected UI control.</summary>
 	static void Pinch(float distance)
 	{
+		EventSystem.current.SetSelectedGameObject(null);
 		var center = new Vector2(Screen.width / 2, Screen.height / 2);
 		float now = 400 + Math.Max(0, distance);
 		var half = new Vector2(now / 2, 0);

@@ -265,7 +265,8 @@ public static class Scenes
 		LevelUIManager levelUIManager = Add<LevelUIManager>(levelUI, "upperText", Text("Upper Text", u), "shareButton", Image("Share Button", u),
 			"levelTitleText", title, "levelAuthorText", author, "byText", Text("By", u, "BY"),
 			"upperTextPositiveColor", new Color(0.3f, 0.8f, 0.3f), "upperTextNegativeColor", new Color(0.9f, 0.3f, 0.2f));
-		Wire(levelUIManager.GetComponentInChildren<Image>().gameObject, levelUIManager, "ShareLevel");
+		// Shown once a created level is solved
+		Wire(levelUIManager.GetComponentInChildren<Image>().gameObject, levelUIManager, "ShareLevel").gameObject.SetActive(false);
 
 		// The editor: its UI first, since the editor shows its counters when it wakes
 		GameObject editorUI = Obj("Level Editor UI");

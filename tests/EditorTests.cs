@@ -62,7 +62,8 @@ public class EditorTests
 		GameSession game = NewLevel();
 		BuildAndSolve(game);
 		Assert.Contains("SHARE!", game.Run("LevelUIManager.LevelMainButtonPressed", "wait 4"));
-		game.Run("escape", "wait 1");
+		Assert.Contains("ShareLevelVisible = true", game.Run("LevelUIManager.ShareLevel"));
+		game.Run("escape", "escape", "wait 1");
 
 		string saved = PlayerDataSaveLoad.Instance.GetLevelsCreated().Single();
 		Assert.Equal(1, LevelSerializer.Deserialize(saved).i);

@@ -34,6 +34,7 @@ public class PlayTests
 		Assert.Contains("[host] LevelPanelUI#1.LoadLevel: that control cannot be pressed now", new GameSession(game.DataFolder).Run("MainUIManager.PlayButtonClicked", "LevelPanelUI#1.LoadLevel"));
 
 		game = PlayFirstLevel();
+		Assert.Contains("LevelUIManager.ShareLevel: that control cannot be pressed now", game.Run("LevelUIManager.ShareLevel"));
 		game.Run(FirstLevelSolution);
 		Assert.Contains("WELL DONE!", StartAndWait(game));
 		Assert.Contains("ShowNextLevelButton", game.Output.Last(l => l.Contains("trigger")));
@@ -96,14 +97,16 @@ public class PlayTests
 	public void TheCameraPansAndZoomsWithinItsLimits()
 	{
 		GameSession game = PlayFirstLevel();
+		// Right after the tutorial's button was pressed
+		CameraController controller = Camera.main.GetComponent<CameraController>();
+		game.Run("pinch 300");
+		Assert.Equal(7.5f, controller.cameraDistance, 2);
+
 		Vector3 start = Camera.main.transform.position;
 		game.Run("drag 4 -2 0 -2", "wait 1");
 		Vector3 panned = Camera.main.transform.position;
 		Assert.True(panned.x > start.x + 0.5f, "the drag to the left moves the view to the right");
 
-		CameraController controller = Camera.main.GetComponent<CameraController>();
-		game.Run("pinch 300");
-		Assert.Equal(7.5f, controller.cameraDistance, 2);
 		game.Run("pinch -1000");
 		Assert.Equal(13f, controller.cameraDistance, 2);
 	}
