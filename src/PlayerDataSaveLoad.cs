@@ -146,7 +146,10 @@ public class PlayerDataSaveLoad
             {
                 playerData.playerSolutions.dictionary[newLevelHashCode] = playerData.playerSolutions.dictionary[currentLevelHashCode];
             }
-            playerData.playerSolutions.dictionary.Remove(currentLevelHashCode);
+            if (!keepPlayerSolution || newLevelHashCode != currentLevelHashCode) // an unchanged level keeps its solution under the same hash
+            {
+                playerData.playerSolutions.dictionary.Remove(currentLevelHashCode);
+            }
 
             SavePlayerData();
 
@@ -345,7 +348,15 @@ public class PlayerDataSaveLoad
 			{
 				return;
 			}
-			EncryptStringToFile(data);
+			try
+			{
+				EncryptStringToFile(data);
+			}
+			catch (Exception ex)
+			{
+				// the flag is released, so the next save writes the file again
+				Debug.Log("Error when saving the file\n" + ex.Message);
+			}
 		}
 	}
 
@@ -356,10 +367,23 @@ public class PlayerDataSaveLoad
 
 	private void LoadPlayerData()
 	{
-		string decryptedLevelDescription = DecryptStringFromFile();
+		string decryptedLevelDescription;
+		try
+		{
+			decryptedLevelDescription = DecryptStringFromFile();
+		}
+		catch (CryptographicException)
+		{
+			// closing the stream of a corrupt file throws again
+			decryptedLevelDescription = string.Empty;
+		}
 		if (decryptedLevelDescription != string.Empty)
 		{
 			playerData = JsonUtility.FromJson<PlayerData>(StringZipper.UnzipString(decryptedLevelDescription));
+		}
+		else
+		{
+			playerData = new PlayerData();
 		}
 	}
 

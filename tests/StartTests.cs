@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -25,5 +26,33 @@ public class StartTests
 
 		new GameSession(game.DataFolder);
 		Assert.Equal(new Color(1, 0, 0), PlayerDataSaveLoad.Instance.GetPlayerColor());
+	}
+
+	[Fact]
+	public void AFailedWriteLeavesTheNextSaveToWriteTheFile()
+	{
+		var game = new GameSession();
+		string file = Path.Combine(game.DataFolder, "PlayerData");
+		File.Delete(file);
+		Directory.CreateDirectory(file);
+		PlayerDataSaveLoad.Instance.SetPlayerColor(Color.red, true);
+		game.WaitForSave();
+		Directory.Delete(file);
+		PlayerDataSaveLoad.Instance.SetPlayerColor(new Color(0, 0, 1), true);
+		game.WaitForSave();
+
+		new GameSession(game.DataFolder);
+		Assert.Equal(new Color(0, 0, 1), PlayerDataSaveLoad.Instance.GetPlayerColor());
+	}
+
+	[Fact]
+	public void AnUnreadableSaveFileStartsTheGameWithNewData()
+	{
+		var game = new GameSession();
+		File.WriteAllText(Path.Combine(game.DataFolder, "PlayerData"), "");
+
+		game = new GameSession(game.DataFolder);
+		Assert.DoesNotContain(game.Output, l => l.StartsWith("[exception]"));
+		Assert.Equal(GameManager.PlayerDefaultColor, PlayerDataSaveLoad.Instance.GetPlayerColor());
 	}
 }
