@@ -133,12 +133,12 @@ public class LevelEditorManager : MonoBehaviour {
                     // cubesNumber.
                     if (cube.isEnd) {
                         cube.Initialize();
+                        endCubeSet = false;
                     } else {
                         cubesNumber--;
                     }
                     cube.ToggleFalls();
                     fallingCubesNumber++;
-                    endCubeSet = false;
                     LevelWasModified();
                 }
                 break;
@@ -284,6 +284,7 @@ public class LevelEditorManager : MonoBehaviour {
         foreach (Cube cube in allCubes) {
             createdCubes.Add(cube);
         }
+        endCubeSet = createdCubes.Exists(cube => cube.isEnd);
     }
 
     /// <summary>

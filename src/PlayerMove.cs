@@ -183,6 +183,7 @@ public class PlayerMove : MonoBehaviour
         if (currentCube.instruction.teleportDestination.underWater)
         {
             Fall();
+            return;
         }
         currentCube.instruction.teleportDestination.SteppedOn(true);
         moveSpeed = LevelManager.Instance.playerSpeed * 1.5f;

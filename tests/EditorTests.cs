@@ -122,6 +122,20 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void TeleportingOntoASunkCubeEndsTheRunInTheWater()
+	{
+		GameSession game = NewLevel();
+		// Start -> falling teleporter (0,1) -> (2,1) -> (2,2) Down -> back through (2,1) onto the sunk (0,1)
+		game.Run("LevelEditorUIManager.DefaultCubeSelected", "tap 2 1", "tap 2 2", "LevelEditorUIManager.FallingCubeSelected", "tap 0 1",
+			"LevelEditorUIManager.EndCubeSelected", "tap 0 -1", "LevelEditorUIManager.TeleportSelected", "tap 0 1", "tap 2 1",
+			"LevelEditorUIManager.ToggleMode", "drag 2 2 2 1");
+		string output = game.Run("LevelUIManager.LevelMainButtonPressed", "wait 6", "look");
+		Assert.Contains("IN THE WATER!", output);
+		Assert.DoesNotContain("SHARE!", output);
+		Assert.Contains("frog at 0,1", output);
+	}
+
+	[Fact]
 	public void RewindSendsTheFrogThreeStepsBack()
 	{
 		GameSession game = NewLevel();
@@ -150,5 +164,9 @@ public class EditorTests
 		Assert.Contains("[text] Cubes Left: 48", reopened);
 		Assert.Contains("cube 0,2 plain Right", reopened);
 		Assert.Contains("cube 1,2 end", reopened);
+
+		// A plain cube made falling leaves the end cube counted as set
+		string counted = game.Run("LevelEditorUIManager.FallingCubeSelected", "tap 0 1", "LevelEditorUIManager.EndCubeSelected", "tap 2 2");
+		Assert.Equal("[text] Cubes Left: 48", counted.Split('\n').Last(l => l.Contains("Cubes Left")));
 	}
 }
