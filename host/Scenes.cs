@@ -13,7 +13,7 @@ public static class Scenes
 	static readonly Material frogMaterial = new Material("Frog");
 	static readonly Material waterMaterial = new Material("Water"), floatingMaterial = new Material("Floating"),
 		foamMaterial = new Material("Foam"), batterySaverMaterial = new Material("Battery Saver"), cubeMaterial = new Material("Cube");
-	static readonly Sprite arrowSprite = new Sprite("Arrow"), jumpSprite = new Sprite("Jump"), rewindSprite = new Sprite("Rewind"),
+	static readonly Sprite arrowSprite = new Sprite("Arrow"), jumpSprite = new Sprite("Jump"), rewindSprite = new Sprite("Rewind"), uturnSprite = new Sprite("U-turn"),
 		teleportSprite = new Sprite("Teleport"), soundOnSprite = new Sprite("Sound On"), soundOffSprite = new Sprite("Sound Off"),
 		groupStartedSprite = new Sprite("Group Started"), groupNotStartedSprite = new Sprite("Group Not Started"), groupClearedSprite = new Sprite("Group Cleared");
 
@@ -40,7 +40,7 @@ public static class Scenes
 		Animator(canvas, silent: true);
 		canvas.AddComponent<CanvasScaler>().enabled = false;
 		Transform buttons = Obj("Buttons", canvas.transform, active: false).transform;
-		Instruction instruction = Add<Instruction>(cube, "arrowSprite", arrowSprite, "jumpSprite", jumpSprite, "rewindSprite", rewindSprite,
+		Instruction instruction = Add<Instruction>(cube, "arrowSprite", arrowSprite, "jumpSprite", jumpSprite, "rewindSprite", rewindSprite, "uturnSprite", uturnSprite,
 			"teleportSprite", teleportSprite, "instructionColor", new Color(1, 0.6f, 0.2f), "topSpriteRenderer", top, "instructionsCanvas", canvas);
 		foreach(string direction in new[] { "Up", "Down", "Right", "Left" })
 			Button(direction + " Button", buttons, instruction, "Set" + direction + "Instruction");

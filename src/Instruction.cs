@@ -11,7 +11,7 @@ public class Instruction : MonoBehaviour
 	public CubeInstruction instruction;
 	public Cube teleportDestination;
 	[SerializeField]
-	private Sprite arrowSprite, jumpSprite, rewindSprite, teleportSprite;
+	private Sprite arrowSprite, jumpSprite, rewindSprite, uturnSprite, teleportSprite;
 	[SerializeField]
 	private Color instructionColor;
 	[SerializeField]
@@ -175,7 +175,6 @@ public class Instruction : MonoBehaviour
 		{
 			this.instruction = instruction;
 
-			// Uturn falls through every case. The field changes but the sprite is not updated.
 			switch(instruction)
 			{
 				case CubeInstruction.None:
@@ -210,6 +209,11 @@ public class Instruction : MonoBehaviour
 					break;
 				case CubeInstruction.Rewind:
 					topSpriteRenderer.sprite = rewindSprite;
+					topSpriteRenderer.transform.localRotation = Quaternion.identity;
+					ShowInstruction(true);
+					break;
+				case CubeInstruction.Uturn:
+					topSpriteRenderer.sprite = uturnSprite;
 					topSpriteRenderer.transform.localRotation = Quaternion.identity;
 					ShowInstruction(true);
 					break;

@@ -91,6 +91,11 @@ public class PlayTests
 		Assert.True(PlayerDataSaveLoad.Instance.IsLevelCleared(LevelHashCode(0)));
 		restarted.Run("wait 1", "escape", "wait 1", "LevelPanelUI#0.LoadLevel", "wait 3");
 		Assert.Contains("cube 2,2 plain Down", restarted.Run("look"));
+
+		// A U-turn shows its own mark, not the arrow it replaces
+		restarted.Run("Instruction@2,2.SetUturnInstruction");
+		SpriteRenderer top = GameObject.FindGameObjectsWithTag("Cube").Single(g => g.transform.position == new Vector3(2, 0, 2)).GetComponentInChildren<SpriteRenderer>();
+		Assert.Equal("U-turn", top.sprite.name);
 	}
 
 	[Fact]
