@@ -64,6 +64,7 @@ public class AndroidActivities : MonoBehaviour {
 		ss.Apply ();
 		
 		byte[] array = ss.EncodeToJPG (90);
+		Destroy (ss);
 		
 		// The file is overwritten on every share, so only the latest screenshot is kept.
 		string filePath = PlayerPreferences.GetInternalDataPath() + Path.DirectorySeparatorChar + "screenshot.jpg";
@@ -107,6 +108,7 @@ public class AndroidActivities : MonoBehaviour {
 			photoTexture.LoadImage (fileData);
 
 			Result result = QRCodeUtilities.DecodeQRCode(photoTexture);
+			Destroy (photoTexture);
 			
 			if (result == null) {
 				if (takingQRCodePhoto) {

@@ -78,7 +78,7 @@ public class GameManager : MonoBehaviour
 
 	public void StartBackgroundLevel(float delay)
 	{
-		StartCoroutine(StartBackgroundLevelCo(delay));
+		StartCoroutine("StartBackgroundLevelCo", delay);
 	}
 
 	public void LoadLevel(int levelHashCode)
@@ -109,7 +109,7 @@ public class GameManager : MonoBehaviour
 		}
 			
 		// Stops a pending background-level start so it cannot run after the scene changes.
-		StopAllCoroutines();
+		StopCoroutine("StartBackgroundLevelCo");
 		SceneManager.LoadScene(1);
 
 		SoundManager.Instance.StopMainMenuTheme();

@@ -406,7 +406,9 @@ public class LevelPanelUI : MonoBehaviour
 		}
 		teleportersImageAvailableIndex = 0;
 
+		waterLilyLittleImage.enabled = false;
 		waterLilyLittleImage.rectTransform.localScale = vector3One;
+		waterLilyLargeImage.enabled = false;
 		// The large lily starts at twice the base scale, before scaleCorrection is applied.
 		waterLilyLargeImage.rectTransform.localScale = 2f * vector3One;
 	}

@@ -22,6 +22,7 @@ public class PlayerRewind : MonoBehaviour
 	public void Reset()
 	{
 		StopAllCoroutines();
+		currentlyRewinding = false;
 		path.Clear();
 	}
 

@@ -145,6 +145,7 @@ namespace UnityEngine
 				if(obj.destroyed) continue;
 				var go = obj as GameObject;
 				if(go != null) DestroyNow(go);
+				else if(!(obj is Component)) obj.destroyed = true; // an asset, such as a texture
 				else
 				{
 					var component = (Component)obj;

@@ -245,6 +245,14 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var routine = (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, new[] { value });
+			Coroutine coroutine = Engine.StartCoroutine(this, routine);
+			coroutine.methodName = methodName;
+			return coroutine;
+		}
+		public void StopCoroutine(string methodName) { Engine.coroutines.RemoveAll(c => c.owner == this && c.methodName == methodName); }
 		public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == this); }
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, time = Time.time + time }); }
 		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
@@ -254,6 +262,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
+		internal string methodName;
 		internal float resumeTime;
 		internal int resumeFrame;
 	}
